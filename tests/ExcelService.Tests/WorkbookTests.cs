@@ -117,7 +117,7 @@ namespace ExcelService.Tests
         [Fact]
         public void SplitIntoFilesPerSheet()
         {
-            string file = Workbooks.Make(Path.Combine(this.folder, "in.xlsx"));
+            string file = Workbooks.Make(Path.Combine(this.folder, "in.xls"));
             ExcelHelper excel = new ExcelHelper();
             excel.Open(file);
             excel.CopySaveFile(Path.Combine(this.folder, "report.xls"));
