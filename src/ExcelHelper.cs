@@ -12,7 +12,7 @@ using DataRow = System.Data.DataRow;
 
 namespace ExcelService
 {
-    public class ExcelHelper
+    public class ExcelHelper : IDisposable
     {
         private Excel.Application xApp;//Excel应用程序
         private Excel.Workbook xBook;//工作簿

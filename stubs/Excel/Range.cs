@@ -1,7 +1,5 @@
 // Stand-in for Excel's Range: a block of one sheet's cells, with their values and formats.
 using System;
-using System.Collections.Generic;
-using System.Reflection;
 
 namespace Microsoft.Office.Interop.Excel
 {

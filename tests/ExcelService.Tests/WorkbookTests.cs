@@ -147,8 +147,10 @@ namespace ExcelService.Tests
             Microsoft.Office.Interop.Excel.Workbook other = excel.GetApp().Workbooks.Add(true);
             Assert.True(excel.tranObject(other));
             Assert.Equal(new[] { "Sheet1" }, excel.GetSheets());
-            excel.Dispose();
-            excel.Dispose();
+            using (excel)
+            {
+                excel.Dispose();
+            }
             Assert.True(excel.IsNull());
 
             excel.Open(file);
