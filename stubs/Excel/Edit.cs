@@ -119,7 +119,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public object Delete(object Shift)
         {
-            this.Clear(this, true, true);
+            this.Clear(true, true);
             if (Shift is XlDeleteShiftDirection && (XlDeleteShiftDirection)Shift == XlDeleteShiftDirection.xlShiftToLeft)
             {
                 this.Shift(this.R1, this.C2 + 1, this.R2, Worksheet.MaxCol, 0, -this.ColSpan);
@@ -133,12 +133,8 @@ namespace Microsoft.Office.Interop.Excel
 
         public object Insert(object Shift, object CopyOrigin)
         {
-            Range copied = this.Sheet.Book.App.Clipboard as Range;
             bool rows = this.C1 == 1 && this.C2 == Worksheet.MaxCol, cols = this.R1 == 1 && this.R2 == Worksheet.MaxRow;
-            if (copied == null || !(rows || cols))
-            {
-                copied = null;
-            }
+            Range copied = rows || cols ? this.Sheet.Book.App.Clipboard as Range : null;
             int height = copied == null ? this.RowSpan : copied.RowSpan, breadth = copied == null ? this.ColSpan : copied.ColSpan;
             if (Shift is XlInsertShiftDirection && (XlInsertShiftDirection)Shift == XlInsertShiftDirection.xlShiftToRight)
             {
@@ -191,10 +187,10 @@ namespace Microsoft.Office.Interop.Excel
                     source.Add(new KeyValuePair<long, Cell>(pair.Key, pair.Value.Clone()));
                 }
             }
-            this.Clear(new Range(sheet, row, col, row + height - 1, col + breadth - 1), values, formats);
+            new Range(sheet, row, col, row + height - 1, col + breadth - 1).Clear(values, formats);
             foreach (KeyValuePair<long, Cell> pair in source)
             {
-                int dr = (int)(pair.Key >> 16) - this.R1, dc = (int)(pair.Key & 0xFFFF) - this.C1;
+                int dr = Worksheet.RowOf(pair.Key) - this.R1, dc = Worksheet.ColOf(pair.Key) - this.C1;
                 for (int r = row + dr; r < row + height; r += this.RowSpan)
                 {
                     for (int c = col + dc; c < col + breadth; c += this.ColSpan)
@@ -215,15 +211,15 @@ namespace Microsoft.Office.Interop.Excel
 
         private bool Holds(long key)
         {
-            int row = (int)(key >> 16), col = (int)(key & 0xFFFF);
+            int row = Worksheet.RowOf(key), col = Worksheet.ColOf(key);
             return row >= this.R1 && row <= this.R2 && col >= this.C1 && col <= this.C2;
         }
 
-        private void Clear(Range block, bool values, bool formats)
+        private void Clear(bool values, bool formats)
         {
-            foreach (KeyValuePair<long, Cell> pair in new List<KeyValuePair<long, Cell>>(block.Sheet.Data))
+            foreach (KeyValuePair<long, Cell> pair in this.Sheet.Data)
             {
-                if (block.Holds(pair.Key))
+                if (this.Holds(pair.Key))
                 {
                     if (values)
                     {
@@ -255,7 +251,7 @@ namespace Microsoft.Office.Interop.Excel
             }
             foreach (KeyValuePair<long, Cell> pair in moving)
             {
-                int row = (int)(pair.Key >> 16) + dr, col = (int)(pair.Key & 0xFFFF) + dc;
+                int row = Worksheet.RowOf(pair.Key) + dr, col = Worksheet.ColOf(pair.Key) + dc;
                 if (row >= 1 && row <= Worksheet.MaxRow && col >= 1 && col <= Worksheet.MaxCol)
                 {
                     this.Sheet.Data[Worksheet.Key(row, col)] = pair.Value;

@@ -84,7 +84,7 @@ namespace Microsoft.Office.Interop.Excel
                     {
                         continue;
                     }
-                    int row = (int)(pair.Key >> 16) - 1, col = (int)(pair.Key & 0xFFFF) - 1;
+                    int row = Worksheet.RowOf(pair.Key) - 1, col = Worksheet.ColOf(pair.Key) - 1;
                     ICell cell = (to.GetRow(row) ?? to.CreateRow(row)).CreateCell(col);
                     if (value is double)
                     {

@@ -61,9 +61,10 @@ namespace Microsoft.Office.Interop.Excel
             set
             {
                 object[,] values = value as object[,];
-                for (int r = 0; r < (values == null ? this.RowSpan : values.GetLength(0)); r++)
+                int rows = values == null ? this.RowSpan : values.GetLength(0), cols = values == null ? this.ColSpan : values.GetLength(1);
+                for (int r = 0; r < rows; r++)
                 {
-                    for (int c = 0; c < (values == null ? this.ColSpan : values.GetLength(1)); c++)
+                    for (int c = 0; c < cols; c++)
                     {
                         object v = values == null ? value : values[values.GetLowerBound(0) + r, values.GetLowerBound(1) + c];
                         this.Sheet.Cell(this.R1 + r, this.C1 + c, true).Value = Normalize(v);

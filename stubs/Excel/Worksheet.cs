@@ -46,6 +46,16 @@ namespace Microsoft.Office.Interop.Excel
             return ((long)row << 16) + col;
         }
 
+        internal static int RowOf(long key)
+        {
+            return (int)(key >> 16);
+        }
+
+        internal static int ColOf(long key)
+        {
+            return (int)(key & 0xFFFF);
+        }
+
         internal Cell Cell(int row, int col, bool create)
         {
             Cell cell;
@@ -108,7 +118,7 @@ namespace Microsoft.Office.Interop.Excel
                     {
                         continue;
                     }
-                    int row = (int)(pair.Key >> 16), col = (int)(pair.Key & 0xFFFF);
+                    int row = RowOf(pair.Key), col = ColOf(pair.Key);
                     r1 = Math.Min(r1, row);
                     c1 = Math.Min(c1, col);
                     r2 = Math.Max(r2, row);
