@@ -241,9 +241,7 @@ namespace ExcelService
         {
             if (xSheet.ProtectContents)
             {
-                // This calls Protect, not Unprotect: contents off and every Allow flag on. Nothing
-                // happens unless contents are protected now.
-                xSheet.Protect(pwd, false, false, false, false, true, true, true, true, true, true, true, true, true, true, true);
+                xSheet.Unprotect(pwd);
             }
         }
 
@@ -1132,23 +1130,21 @@ namespace ExcelService
                     range.Borders.Weight = Excel.XlBorderWeight.xlMedium;
                 }
             }
-            // ContainsValue looks at every value in the table, not the value stored under this
-            // key, so this edge is set when any entry holds "加粗".
-            if (htFormat.Contains("LeftThickBorder") && htFormat.ContainsValue("加粗"))
+            if (htFormat.Contains("LeftThickBorder") && htFormat["LeftThickBorder"].Equals("加粗"))
             {
                 range.Borders[Excel.XlBordersIndex.xlEdgeLeft].Weight = Excel.XlBorderWeight.xlMedium;
             }
-            if (htFormat.Contains("RightThickBorder") && htFormat.ContainsValue("加粗"))
+            if (htFormat.Contains("RightThickBorder") && htFormat["RightThickBorder"].Equals("加粗"))
             {
                 range.Borders[Excel.XlBordersIndex.xlEdgeRight].Weight = Excel.XlBorderWeight.xlMedium;
             }
             // Callers must use the key spelled exactly "BottomtThickBorder"; "BottomThickBorder"
             // is ignored.
-            if (htFormat.Contains("BottomtThickBorder") && htFormat.ContainsValue("加粗"))
+            if (htFormat.Contains("BottomtThickBorder") && htFormat["BottomtThickBorder"].Equals("加粗"))
             {
                 range.Borders[Excel.XlBordersIndex.xlEdgeBottom].Weight = Excel.XlBorderWeight.xlMedium;
             }
-            if (htFormat.Contains("TopThickBorder") && htFormat.ContainsValue("加粗"))
+            if (htFormat.Contains("TopThickBorder") && htFormat["TopThickBorder"].Equals("加粗"))
             {
                 range.Borders[Excel.XlBordersIndex.xlEdgeTop].Weight = Excel.XlBorderWeight.xlMedium;
             }
@@ -1213,52 +1209,55 @@ namespace ExcelService
             Excel.Application app = new Excel.ApplicationClass();
             Excel.Workbook book = app.Workbooks.Add(true);
             Excel.Worksheet sheet = (Excel.Worksheet)book.Worksheets[1];
-            pbar.Value = 0;
-            pbar.Maximum = dtMerge.Columns.Count;
-            for (int i = 0; i < cols.Count; i++)
-            {
-                // dtMerge columns are matched to grid columns by position, so both must be in the
-                // same order.
-                string columnName = dtMerge.Columns[i].Caption;
-                // DisplayIndex is the grid's on-screen order, so reordering columns in the grid
-                // reorders them in the output.
-                int newCol = cols[i].DisplayIndex + 1;
-                int newRow = 1;
-                // dtMerge layout by row: 0 holds the header text to write, 2 the source sheet
-                // name, 3 the source file path, each under the column caption.
-                string excelPath = dtMerge.Rows[3][columnName].ToString();
-                string sheetName = dtMerge.Rows[2][columnName].ToString();
-
-                if (isColumn)
-                {
-                    string oldName = dtMerge.Rows[0][columnName].ToString();
-                    sheet.Cells[newRow, newCol] = oldName;
-                    newRow++;
-                }
-                // Each source is read through OleDb with a header row, so columnName must match a
-                // header in that sheet.
-                DataTable dt = ExcelHelper.GetDataTable(excelPath, sheetName, "[" + columnName + "]", null);
-                for (int row = 0; row < dt.Rows.Count; row++)
-                {
-                    sheet.Cells[row + newRow, newCol] = dt.Rows[row][columnName];
-                }
-                pbar.Value += 1;
-                // Lets the form repaint and the progress bar move during the long loop.
-                System.Windows.Forms.Application.DoEvents();
-            }
-            sheet.Columns.EntireColumn.AutoFit();
-
             try
             {
-                book.Saved = true;
-                // Save errors come back as a message string; errors while reading sources are
-                // thrown, and the finally block still quits Excel.
-                book.SaveCopyAs(filePath);
-                return "导出成功";
-            }
-            catch (Exception e)
-            {
-                return "导出文件时出错,文件可能正被打开！\n" + e.Message;
+                pbar.Value = 0;
+                pbar.Maximum = dtMerge.Columns.Count;
+                for (int i = 0; i < cols.Count; i++)
+                {
+                    // dtMerge columns are matched to grid columns by position, so both must be in the
+                    // same order.
+                    string columnName = dtMerge.Columns[i].Caption;
+                    // DisplayIndex is the grid's on-screen order, so reordering columns in the grid
+                    // reorders them in the output.
+                    int newCol = cols[i].DisplayIndex + 1;
+                    int newRow = 1;
+                    // dtMerge layout by row: 0 holds the header text to write, 2 the source sheet
+                    // name, 3 the source file path, each under the column caption.
+                    string excelPath = dtMerge.Rows[3][columnName].ToString();
+                    string sheetName = dtMerge.Rows[2][columnName].ToString();
+
+                    if (isColumn)
+                    {
+                        string oldName = dtMerge.Rows[0][columnName].ToString();
+                        sheet.Cells[newRow, newCol] = oldName;
+                        newRow++;
+                    }
+                    // Each source is read through OleDb with a header row, so columnName must match a
+                    // header in that sheet.
+                    DataTable dt = ExcelHelper.GetDataTable(excelPath, sheetName, "[" + columnName + "]", null);
+                    for (int row = 0; row < dt.Rows.Count; row++)
+                    {
+                        sheet.Cells[row + newRow, newCol] = dt.Rows[row][columnName];
+                    }
+                    pbar.Value += 1;
+                    // Lets the form repaint and the progress bar move during the long loop.
+                    System.Windows.Forms.Application.DoEvents();
+                }
+                sheet.Columns.EntireColumn.AutoFit();
+
+                try
+                {
+                    book.Saved = true;
+                    // Save errors come back as a message string; errors while reading sources are
+                    // thrown, and the finally block still quits Excel.
+                    book.SaveCopyAs(filePath);
+                    return "导出成功";
+                }
+                catch (Exception e)
+                {
+                    return "导出文件时出错,文件可能正被打开！\n" + e.Message;
+                }
             }
             finally
             {

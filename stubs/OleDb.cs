@@ -39,7 +39,9 @@ namespace System.Data.OleDb
                     throw new InvalidOperationException("External table is not in the expected format.");
                 }
             }
-            this.Book = new ApplicationClass().Workbooks.Open(file, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+            Application reader = new ApplicationClass();
+            this.Book = reader.Workbooks.Open(file, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+            reader.Quit();
             this.Header = Regex.IsMatch(this.ConnectionString, "HDR=Yes", RegexOptions.IgnoreCase);
         }
 

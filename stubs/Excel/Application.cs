@@ -13,8 +13,13 @@ namespace Microsoft.Office.Interop.Excel
         internal Workbook Active;
         internal object Clipboard;
 
+        // Instances started and not yet quit on this thread, as COM objects belong to the thread that made them.
+        [ThreadStatic]
+        internal static int Running;
+
         public _Application()
         {
+            Running++;
             this.Workbooks = new Workbooks((Application)this);
         }
 
@@ -53,6 +58,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public void Quit()
         {
+            Running--;
             this.Workbooks.Close();
         }
 

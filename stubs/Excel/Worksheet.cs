@@ -88,8 +88,17 @@ namespace Microsoft.Office.Interop.Excel
 
         public void Protect(object Password, object DrawingObjects, object Contents, object Scenarios, object UserInterfaceOnly, object AllowFormattingCells, object AllowFormattingColumns, object AllowFormattingRows, object AllowInsertingColumns, object AllowInsertingRows, object AllowInsertingHyperlinks, object AllowDeletingColumns, object AllowDeletingRows, object AllowSorting, object AllowFiltering, object AllowUsingPivotTables)
         {
-            this.ProtectContents = Contents is bool && (bool)Contents;
-            this.Password = Password as string;
+            if (!this.ProtectContents)
+            {
+                this.ProtectContents = Contents is bool && (bool)Contents;
+                this.Password = Password as string;
+            }
+        }
+
+        public void Unprotect(object Password)
+        {
+            this.ProtectContents = false;
+            this.Password = null;
         }
 
         public Range Cells

@@ -104,9 +104,8 @@ namespace ExcelService.Tests
             Assert.Equal((int)XlBorderWeight.xlMedium, borders[XlBordersIndex.xlEdgeLeft].Weight);
             Assert.Equal(2, borders[XlBordersIndex.xlEdgeBottom].Weight);
             Assert.Null(borders.Weight);
-            excel.SetFormat(1, 1, 1, 1, new Hashtable { { "BottomtThickBorder", 1 }, { "FontName", "加粗" } });
+            excel.SetFormat(1, 1, 1, 1, new Hashtable { { "BottomtThickBorder", "加粗" }, { "TopThickBorder", "yes" } });
             Assert.Equal((int)XlBorderWeight.xlMedium, borders[XlBordersIndex.xlEdgeBottom].Weight);
-            excel.SetFormat(1, 1, 1, 1, new Hashtable { { "TopThickBorder", "yes" }, { "RightThickBorder", "yes" } });
             Assert.Equal(2, borders[XlBordersIndex.xlEdgeTop].Weight);
             excel.Close();
         }

@@ -85,6 +85,11 @@ namespace ExcelService.Tests
 
             ExcelHelper.MergeColumn(bar, output, false, grid.Columns, merge);
             Assert.Equal(new object[] { "Alice", "Paris" }, ExcelHelper.GetDataTable(output, "Sheet1", "*", null, false).Rows[0].ItemArray);
+
+            merge.Rows[2]["City"] = "No such sheet";
+            int running = Microsoft.Office.Interop.Excel.Application.Running;
+            Assert.ThrowsAny<Exception>(() => ExcelHelper.MergeColumn(bar, output, true, grid.Columns, merge));
+            Assert.Equal(running, Microsoft.Office.Interop.Excel.Application.Running);
         }
 
         [Fact]
