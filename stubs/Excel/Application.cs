@@ -13,7 +13,8 @@ namespace Microsoft.Office.Interop.Excel
         internal Workbook Active;
         internal object Clipboard;
 
-        // Instances started and not yet quit on this thread, as COM objects belong to the thread that made them.
+        // Instances started and not yet quit on this thread, as COM objects belong to the thread
+        // that made them.
         [ThreadStatic]
         internal static int Running;
 
