@@ -1117,13 +1117,12 @@ namespace ExcelService
             {
                 if (htFormat["SetBorders"].Equals("粗"))
                 {
-                    // 4 and 2 are the XlBorderWeight values xlThick and xlThin; any other
-                    // SetBorders value gives xlMedium.
-                    range.Borders.Weight = 4;
+                    // Any other SetBorders value gives xlMedium.
+                    range.Borders.Weight = Excel.XlBorderWeight.xlThick;
                 }
                 else if (htFormat["SetBorders"].Equals("细"))
                 {
-                    range.Borders.Weight = 2;
+                    range.Borders.Weight = Excel.XlBorderWeight.xlThin;
                 }
                 else
                 {
