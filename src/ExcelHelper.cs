@@ -105,8 +105,7 @@ namespace ExcelService
         public static String[] GetSheetNames(string fileName)
         {
             OleDbConnection conn = GetConnection(fileName, true);
-            DataTable dt = null;
-            dt = conn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" });
+            DataTable dt = conn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" });
             List<String> list = new List<string>();
             foreach (DataRow r in dt.Rows)
             {
@@ -205,7 +204,7 @@ namespace ExcelService
                 // the result is "AB" and row 5 makes "AB5". Col 26 gives "Z". col must be at least
                 // 1.
                 colIndex = (char)(65 + col % 26) + colIndex;
-                col = (int)(col / 26);
+                col = col / 26;
             }
             while (col > 0);
 
@@ -441,7 +440,7 @@ namespace ExcelService
             range = xSheet.get_Range(ToExcelCellIndex(beginRow, beginCol), ToExcelCellIndex(beginRow + dt.Rows.Count - 1, beginCol + dt.Columns.Count - 1));
             // One Value2 assignment writes the whole block in a single call; WriteDataTable writes
             // cell by cell.
-            range.Value2 = (object)objData;
+            range.Value2 = objData;
             return n;
         }
 
@@ -609,7 +608,7 @@ namespace ExcelService
         {
             GetSheet(1);
             // The new sheet is inserted before the first sheet and becomes current.
-            xSheet = xApp.Worksheets.Add(xSheet, Type.Missing, Type.Missing, Type.Missing) as Excel.Worksheet; ;
+            xSheet = xApp.Worksheets.Add(xSheet, Type.Missing, Type.Missing, Type.Missing) as Excel.Worksheet;
         }
 
         public bool Open(bool isVisible)
@@ -767,7 +766,7 @@ namespace ExcelService
             Dictionary<string, bool> dic = new Dictionary<string, bool>();
             for (int Page = 0; Page < xBook.Sheets.Count; Page++)
             {
-                Excel.Worksheet sheet = ((Excel.Worksheet)xBook.Sheets[Page + 1]);
+                Excel.Worksheet sheet = (Excel.Worksheet)xBook.Sheets[Page + 1];
                 dic.Add(sheet.Name, sheet.ProtectContents);
             }
             return dic;
@@ -778,7 +777,7 @@ namespace ExcelService
             Dictionary<string, bool> dic = new Dictionary<string, bool>();
             for (int Page = 0; Page < xBook.Sheets.Count; Page++)
             {
-                Excel.Worksheet sheet = ((Excel.Worksheet)xBook.Sheets[Page + 1]);
+                Excel.Worksheet sheet = (Excel.Worksheet)xBook.Sheets[Page + 1];
                 bool isVisble = sheet.Visible == XlSheetVisibility.xlSheetVisible;
                 dic.Add(sheet.Name, isVisble);
             }
@@ -982,7 +981,7 @@ namespace ExcelService
             if (isVisible == false)
                 xSheet.Visible = XlSheetVisibility.xlSheetHidden;
             else
-                xSheet.Visible = XlSheetVisibility.xlSheetVisible; ;
+                xSheet.Visible = XlSheetVisibility.xlSheetVisible;
         }
 
 
