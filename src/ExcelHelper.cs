@@ -296,10 +296,10 @@ namespace ExcelService
             }
         }
 
-        public void AddChart(string chartType, int chatStartRow, int chartStartCol, int chartEndRow, int chartEndCol, int dataStartRow, int dataStartCol, int dataEndRow, int dataEndCol)
+        public void AddChart(string chartType, int chartStartRow, int chartStartCol, int chartEndRow, int chartEndCol, int dataStartRow, int dataStartCol, int dataEndRow, int dataEndCol)
         {
             ChartObjects chartObjects = (ChartObjects)xSheet.ChartObjects(Type.Missing);
-            range = xSheet.get_Range(ToExcelCellIndex(chatStartRow, chartStartCol), ToExcelCellIndex(chartEndRow, chartEndCol));
+            range = xSheet.get_Range(ToExcelCellIndex(chartStartRow, chartStartCol), ToExcelCellIndex(chartEndRow, chartEndCol));
             // The chart is sized to cover the cell block from the chart start to the chart end
             // cell.
             ChartObject chartObject = chartObjects.Add((double)range.Left, (double)range.Top, (double)range.Width, (double)range.Height);
@@ -323,17 +323,17 @@ namespace ExcelService
 
         public bool FindExcel()
         {
-            bool IsExist = false;
+            bool isExist = false;
             // Any running Excel counts, including instances this class did not start.
-            System.Diagnostics.Process[] Proces = System.Diagnostics.Process.GetProcessesByName("EXCEL");
+            System.Diagnostics.Process[] processes = System.Diagnostics.Process.GetProcessesByName("EXCEL");
 
-            for (int i = 0; i < Proces.Length; i++)
+            if (processes.Length > 0)
             {
-                IsExist = true;
-                return IsExist;
+                isExist = true;
+                return isExist;
             }
 
-            return IsExist;
+            return isExist;
 
 
         }
@@ -778,8 +778,8 @@ namespace ExcelService
             for (int Page = 0; Page < xBook.Sheets.Count; Page++)
             {
                 Excel.Worksheet sheet = (Excel.Worksheet)xBook.Sheets[Page + 1];
-                bool isVisble = sheet.Visible == XlSheetVisibility.xlSheetVisible;
-                dic.Add(sheet.Name, isVisble);
+                bool isVisible = sheet.Visible == XlSheetVisibility.xlSheetVisible;
+                dic.Add(sheet.Name, isVisible);
             }
             return dic;
         }
