@@ -1213,8 +1213,8 @@ namespace ExcelService
                 pbar.Maximum = dtMerge.Columns.Count;
                 for (int i = 0; i < cols.Count; i++)
                 {
-                    // dtMerge columns are matched to grid columns by position, so both must be in the
-                    // same order.
+                    // dtMerge columns are matched to grid columns by position, so both must be in
+                    // the same order.
                     string columnName = dtMerge.Columns[i].Caption;
                     // DisplayIndex is the grid's on-screen order, so reordering columns in the grid
                     // reorders them in the output.
@@ -1231,8 +1231,8 @@ namespace ExcelService
                         sheet.Cells[newRow, newCol] = oldName;
                         newRow++;
                     }
-                    // Each source is read through OleDb with a header row, so columnName must match a
-                    // header in that sheet.
+                    // Each source is read through OleDb with a header row, so columnName must match
+                    // a header in that sheet.
                     DataTable dt = ExcelHelper.GetDataTable(excelPath, sheetName, "[" + columnName + "]", null);
                     for (int row = 0; row < dt.Rows.Count; row++)
                     {
